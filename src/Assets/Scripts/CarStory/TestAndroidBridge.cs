@@ -1,0 +1,44 @@
+using UnityEngine;
+public class TestAndroidBridge : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+
+    public static void callAndroid(){
+        AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
+    string str = jo.Call<string>("test");
+    Debug.Log("callAndroid:::" + str);
+    }
+
+    public static int getCountryZipCode(){
+        AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
+    string str = jo.Call<string>("getCountryZipCode");
+    
+    int resut = int.Parse(str);
+    return resut;
+    }
+
+    public static void androidNotification(int time, string title,string content, bool repeat){
+        AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
+        jo.Call("setReminder",repeat,time,title,content);
+    }
+
+    public static void AndroidVirbration(int milliseconds){
+        AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
+        jo.Call("Vibrate",milliseconds);
+    }
+
+    public static string AndroidData(){
+        AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
+        return jo.Call<string>("showSystemParameter");
+    }
+}
