@@ -181,7 +181,7 @@ public class Host
         {
             case Button b: return $"<{b.name}{(b.enabled ? "" : " off")}>";
             case InputField f: return $"{f.name}=[{f.text}]";
-            case Text t when t.GetComponent<Button>() == null && t.text != "": return $"{t.name}: {t.text}";
+            case Text t when t.GetComponent<Button>() == null && !string.IsNullOrEmpty(t.text): return $"{t.name}: {t.text.Replace("\n", " ")}";
             default: return null;
         }
     }
@@ -493,7 +493,7 @@ public class Host
         Resources.Register("Prefab/UI/ArenaList", list.gameObject);
 
         var reward = Page<RewardADUI>("RewardAD", true);
-        reward.watchBtn = Btn("watch", reward.gameObject, null);
+        reward.watchBtn = Btn("watch", reward.gameObject, reward.WatchAction);
         Btn("no", reward.gameObject, reward.NoAction);
         Btn("close", reward.gameObject, reward.CloseAction);
         Resources.Register("Prefab/UI/RewardAD", reward.gameObject);

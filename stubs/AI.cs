@@ -153,7 +153,7 @@ namespace UnityEngine.AI
 
         void Move(float dt)
         {
-            if (!NavMesh.SamplePosition(transform.position, out var here, 2, NavMesh.AllAreas) || !NavMesh.SamplePosition(destination, out var goal, float.MaxValue, NavMesh.AllAreas))
+            if (!NavMesh.SamplePosition(transform.position, out var here, 0.1f, NavMesh.AllAreas) || !NavMesh.SamplePosition(destination, out var goal, float.MaxValue, NavMesh.AllAreas))
             {
                 pathStatus = NavMeshPathStatus.PathInvalid;
                 return;

@@ -542,6 +542,7 @@ public class Car : MonoBehaviour
                 int totalAdd = scoreNumber + 1;
                 cc.scoreNumber += totalAdd;
                 cc.carInfoItem.killed += 1;
+                cc.carInfoItem.lastUpdateKillTime = Time.time;
                 cc.AddScore(totalAdd, this);
             }
         }

@@ -320,6 +320,10 @@ public class PickCarUI : MonoBehaviour,IPointerDownHandler,IBeginDragHandler,IDr
                 UseCar(item.id);
                 UIManager.Instance.TogglePickCarView();
             }
+            else
+            {
+                RewardVideo.Show(RewardUnlock);
+            }
         }
     }
 

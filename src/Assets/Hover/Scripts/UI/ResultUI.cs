@@ -43,6 +43,11 @@ public class ResultUI : MonoBehaviour
 
         rankText.GetComponent<Text>().text = rank + "";
         killText.GetComponent<Text>().text = killNum + "";
+        killerText.GetComponent<Text>().text = GameManager.Instance.GetKillerName();
+
+        iconNum = CarLevelItem.GetCarLevel(SaveManager.Instance.playerLevel).LevelScore();
+        SaveManager.Instance.SaveCoinCount(SaveManager.Instance.coinCount + iconNum);
+        iconObj.GetComponent<Text>().text = iconNum + "";
 
         if (rank != 1)
         {
@@ -82,6 +87,6 @@ public class ResultUI : MonoBehaviour
 
     public void RewardAction()
     {
-        
+        RewardVideo.Show(() => DoubleIcon());
     }
 }

@@ -10,6 +10,7 @@ public class ReviveTimeUI : MonoBehaviour
     {
         leftTime = GameConfig.revivingTime;
         timeObj.GetComponent<Text>().text = (leftTime - 1)+ "";
+        killerObj.GetComponent<Text>().text = GameManager.Instance.GetKillerName();
     }
        
     float timeOff = 0;

@@ -29,6 +29,11 @@ public class RewardADUI : MonoBehaviour
         BeginGame(1);
     }
 
+    public void WatchAction()
+    {
+        RewardVideo.Show(() => BeginGame(2));
+    }
+
     private void BeginGame(int life)
     {
         UIManager.Instance.CloseRewardView(true);

@@ -45,6 +45,11 @@ public class ArenaResult : MonoBehaviour
             reportObj.name = "Item" + i;
             var isPlayer = reportInfo[i].isPlayer;
         }
+        killerObj.GetComponent<Text>().text = GameManager.Instance.GetKillerName();
+
+        iconNum = CarLevelItem.GetCarLevel(SaveManager.Instance.playerLevel).LevelScore();
+        SaveManager.Instance.SaveCoinCount(SaveManager.Instance.coinCount + iconNum);
+        iconObj.GetComponent<Text>().text = iconNum + "";
         pannelObj.SetActive(false);
         if (GameManager.Instance.Victory())
         {
@@ -150,5 +155,6 @@ public class ArenaResult : MonoBehaviour
 
     public void RewardAction()
     {
+        RewardVideo.Show(() => DoubleIcon());
     }
 }
