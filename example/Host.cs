@@ -60,6 +60,7 @@ public class Host
             return false;
         }
         button.onClick.Invoke();
+        Step();
         return true;
     }
 
@@ -93,6 +94,7 @@ public class Host
         var g = Find(name);
         var handler = g == null || !eventSystem.activeInHierarchy ? null : Handler<IPointerDownHandler>(g);
         handler?.OnPointerDown(new PointerEventData { position = Centre, pointerEnter = g });
+        Step();
         return handler != null;
     }
 
@@ -166,7 +168,7 @@ public class Host
                 string who = g == cars.playerCar ? "YOU" : info?.Name;
                 string state = !g.activeSelf ? "waiting" : car.GetWillDie() ? "dying" : "alive";
                 var p = g.transform.position;
-                s.AppendLine($"  car {who} flag {info?.Country} at ({p.x:0.0}, {p.z:0.0}) heading {g.transform.eulerAngles.y:0} scale {g.transform.localScale.x:0.00} {state} kills {info?.killed}");
+                s.AppendLine($"  car {who} flag {info?.Country} at ({p.x:0.0}, {p.y:0.0}, {p.z:0.0}) heading {g.transform.eulerAngles.y:0} scale {g.transform.localScale.x:0.00} {state} kills {info?.killed}");
             }
             s.AppendLine($"  map scale {cars.mapBox.transform.localScale.x:0.0}; lives {gm.PlayerLeftLife()}, time {gm.leftTime}");
         }
@@ -181,7 +183,7 @@ public class Host
         {
             case Button b: return $"<{b.name}{(b.enabled ? "" : " off")}>";
             case InputField f: return $"{f.name}=[{f.text}]";
-            case Text t when t.GetComponent<Button>() == null && !string.IsNullOrEmpty(t.text): return $"{t.name}: {t.text.Replace("\n", " ")}";
+            case Text t when t.GetComponent<Button>() == null && !string.IsNullOrEmpty(t.text): return $"{t.name}: {t.text.Replace("\n", " ")}{(t.color.g < 1 ? "*" : "")}";
             default: return null;
         }
     }
