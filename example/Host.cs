@@ -98,7 +98,8 @@ public class Host
         return handler != null;
     }
 
-    // the topmost page that takes a touch at the point: a root with a raycast target, unless its filter lets it through
+    // the topmost page that takes a touch at the point: a root with a raycast target, unless its filter lets it through;
+    // a drag gives it drag events only (a press on the page itself is the press command)
     GameObject TouchTarget(Vector2 point)
     {
         foreach (var root in Engine.roots.AsEnumerable().Reverse().Where(r => r.activeSelf && r.transform is RectTransform))
@@ -118,11 +119,7 @@ public class Host
         var target = eventSystem.activeInHierarchy ? TouchTarget(start) : null;
         var data = new PointerEventData { position = start, pointerEnter = target };
         Input.touches = new List<Touch> { new Touch { position = start, phase = TouchPhase.Began } };
-        if (target != null)
-        {
-            target.GetComponent<IPointerDownHandler>()?.OnPointerDown(data);
-            target.GetComponent<IBeginDragHandler>()?.OnBeginDrag(data);
-        }
+        target?.GetComponent<IBeginDragHandler>()?.OnBeginDrag(data);
         Step();
         for (int i = 1; i <= frames; i++)
         {
@@ -138,7 +135,6 @@ public class Host
         if (target != null && target.activeInHierarchy)
         {
             target.GetComponent<IEndDragHandler>()?.OnEndDrag(data);
-            target.GetComponent<IPointerUpHandler>()?.OnPointerUp(data);
         }
         Step();
         Input.touches.Clear();
@@ -158,6 +154,11 @@ public class Host
             var items = Engine.All().Where(g => Root(g) == page && g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>()).Select(Describe).Where(d => d != null);
             s.AppendLine($"[{page.name}] " + string.Join("  ", items));
         }
+        if (pickCar.activeSelf)
+        {
+            var content = pickCar.transform.Find("CarContent");
+            s.AppendLine("  carousel: " + string.Join(" ", Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).name.Replace("(Clone)", ""))));
+        }
         var cars = Cars;
         if (cars != null)
         {
@@ -168,7 +169,7 @@ public class Host
                 string who = g == cars.playerCar ? "YOU" : info?.Name;
                 string state = !g.activeSelf ? "waiting" : car.GetWillDie() ? "dying" : "alive";
                 var p = g.transform.position;
-                s.AppendLine($"  car {who} flag {info?.Country} at ({p.x:0.0}, {p.y:0.0}, {p.z:0.0}) heading {g.transform.eulerAngles.y:0} scale {g.transform.localScale.x:0.00} {state} kills {info?.killed}");
+                s.AppendLine($"  car {who} flag {info?.Country} at ({p.x:0.0}, {p.y:0.0}, {p.z:0.0}) heading {g.transform.eulerAngles.y:0} scale {g.transform.localScale.x:0.00} model {car.carModelID} {state} kills {info?.killed}");
             }
             s.AppendLine($"  map scale {cars.mapBox.transform.localScale.x:0.0}; lives {gm.PlayerLeftLife()}, time {gm.leftTime}");
         }
