@@ -3,7 +3,9 @@
 // delivers taps, typing, presses and drags, and prints what the screen shows.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Events;
@@ -14,8 +16,21 @@ public class Host
 {
     public GameObject eventSystem, pickCar, steering, hud, mainCamera, victoryCamera;
 
+    // the iOS plug-in stand-in behind DllImport("__Internal")
+    static Host()
+    {
+        foreach (var assembly in new[] { typeof(IOSLibraryBridge).Assembly, typeof(Host).Assembly })
+        {
+            NativeLibrary.SetDllImportResolver(assembly, (name, _, _) => name == "__Internal" ? NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "libiosplugin.so")) : IntPtr.Zero);
+        }
+    }
+
+    [DllImport("__Internal")]
+    static extern void stub_setCountryCode(int code);
+
     public Host(string prefsPath = "bumperbattle.prefs", int seed = 1, string countryCode = "1")
     {
+        stub_setCountryCode(int.Parse(countryCode));
         Engine.Reset();
         PlayerPrefs.path = prefsPath;
         PlayerPrefs.Reload();
@@ -172,6 +187,8 @@ public class Host
                 s.AppendLine($"  car {who} flag {info?.Country} at ({p.x:0.0}, {p.y:0.0}, {p.z:0.0}) heading {g.transform.eulerAngles.y:0} scale {g.transform.localScale.x:0.00} model {car.carModelID} {state} kills {info?.killed}");
             }
             s.AppendLine($"  map scale {cars.mapBox.transform.localScale.x:0.0}; lives {gm.PlayerLeftLife()}, time {gm.leftTime}");
+            var shark = cars.transform.Find("Shark").position;
+            s.AppendLine($"  shark at ({shark.x:0.0}, {shark.z:0.0}); frog played {cars.transform.Find("Frog/FrogModel").GetComponent<Animator>().plays} times");
         }
         var cam = Camera.main.transform;
         s.Append($"  camera at {cam.position} pitch {cam.eulerAngles.x:0}" + (victoryCamera.activeSelf ? "; victory camera on" : ""));
@@ -184,6 +201,7 @@ public class Host
         {
             case Button b: return $"<{b.name}{(b.enabled ? "" : " off")}>";
             case InputField f: return $"{f.name}=[{f.text}]";
+            case Image i when i.sprite != null && i.sprite.name.StartsWith("UI/Guoqi/"): return "flag " + i.sprite.name.Substring(9);
             case Text t when t.GetComponent<Button>() == null && !string.IsNullOrEmpty(t.text): return $"{t.name}: {t.text.Replace("\n", " ")}{(t.color.g < 1 ? "*" : "")}";
             default: return null;
         }
