@@ -60,7 +60,7 @@ public class ArenaTests
         Assert.True(GameManager.Instance.timeUp);
         Assert.Equal(GameState.GameStateResult, GameManager.Instance.gameState);
         var show = host.Show();
-        Assert.Contains("[ArenaResult] Rank: 1  Name: ", show);
+        Assert.Matches(@"\[ArenaResult\] flag \d+  Rank: 1  Name: ", show);
         Assert.Contains("*  Killed: 0*", show);
         Assert.Contains("Coins: 30  <continue>  <video>", show);
         host.Tap("continue");
@@ -134,6 +134,6 @@ public class ArenaTests
         Assert.Contains($"Name: 1.{infos[2].Name}  Kill: 3  Name: 2.{infos[1].Name}  Kill: 2  Name: 3.{infos[0].Name}  Kill: 2", host.Show());
         GameManager.Instance.leftTime = 1;
         host.Wait(3);
-        Assert.Contains($"Rank: 1  Name: {infos[2].Name}  Killed: 3  Rank: 2  Name: {infos[1].Name}  Killed: 2  Rank: 3  Name: {infos[0].Name}  Killed: 2", host.Show());
+        Assert.Matches($@"Rank: 1  Name: {infos[2].Name}  Killed: 3  flag \d+  Rank: 2  Name: {infos[1].Name}  Killed: 2  flag \d+  Rank: 3  Name: {infos[0].Name}  Killed: 2", host.Show());
     }
 }
