@@ -26,6 +26,14 @@ public class RoundTests
         car.GetComponent<Rigidbody>().velocity = Vector3.zero;
     }
 
+    // the player at the centre facing north and the other car running into its front
+    static void HeadOn(Host host, Car player, Car other)
+    {
+        Place(player, 0, 0, 0);
+        Place(other, 0, 1.2f, 180);
+        host.Step();
+    }
+
     static Vector3 Velocity(Car car) => car.GetComponent<Rigidbody>().velocity;
 
     static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{expected} != {actual}");
@@ -74,14 +82,10 @@ public class RoundTests
     {
         var host = Readying();
         Car player = Player(host), victim = AI(host, 0), killer = AI(host, 1);
-        Place(player, 0, 0, 0);
-        Place(victim, 0, 1.2f, 180);
-        host.Step();
+        HeadOn(host, player, victim);
         Place(victim, 20, 0, 0);
         host.Wait(1);
-        Place(player, 0, 0, 0);
-        Place(killer, 0, 1.2f, 180);
-        host.Step();
+        HeadOn(host, player, killer);
         Place(player, 20, 0, 0);
         host.Wait(3);
         var show = host.Show();
@@ -137,9 +141,7 @@ public class RoundTests
         Near(new Vector3(0, 0, -6), Velocity(behind));
 
         Place(behind, 8, 0, 0);
-        Place(player, 0, 0, 0);
-        Place(ahead, 0, 1.2f, 180);
-        host.Step();
+        HeadOn(host, player, ahead);
         Near(new Vector3(0, 0, -6), Velocity(player));
         Near(new Vector3(0, 0, 6), Velocity(ahead));
 
@@ -156,9 +158,7 @@ public class RoundTests
     {
         var host = Readying();
         Car player = Player(host), first = AI(host, 0), last = AI(host, 1);
-        Place(player, 0, 0, 0);
-        Place(first, 0, 1.2f, 180);
-        host.Step();
+        HeadOn(host, player, first);
         host.Wait(1);
         Place(last, 0, -1.2f, 0);
         host.Step();
