@@ -105,9 +105,9 @@ namespace UnityEngine
     {
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        public static void Reset() => touching.Clear();
+        internal static void Reset() => touching.Clear();
 
-        public static void Step(float dt)
+        internal static void Step(float dt)
         {
             var all = Engine.All().ToList();
             foreach (var rb in all.Select(g => g.GetComponent<Rigidbody>()).Where(rb => rb != null && !rb.isKinematic))
