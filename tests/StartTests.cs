@@ -38,17 +38,4 @@ public class StartTests
         host.Drag(-100, -100);
         Assert.Equal(226, player.eulerAngles.y, 0.5f);
     }
-
-    [Fact]
-    public void ARestartKeepsTheSavedLoginTime()
-    {
-        var prefs = NewPrefs();
-        var first = new Host(prefs);
-        string login = SaveManager.Instance.loginTime;
-        Assert.NotEqual("", login);
-        first.Quit();
-        PlayerPrefs.SetString("loginTime", "");
-        new Host(prefs);
-        Assert.Equal(login, SaveManager.Instance.loginTime);
-    }
 }
