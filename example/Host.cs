@@ -338,8 +338,7 @@ public class Host
             float a = i * Mathf.PI * 2 / aiCount;
             At(Node("AiCar" + i, ai), Mathf.Sin(a) * mapSize / 3, 0, Mathf.Cos(a) * mapSize / 3);
         }
-        var temp = At(Node("PlayerTemp", level), 0, 0, -1);
-        temp.transform.localRotation = Quaternion.Euler(0, 0, 0);
+        At(Node("PlayerTemp", level), 0, 0, -1);
         var map = Node("Map", level);
         map.tag = "Map";
         map.transform.localScale = new Vector3(mapSize, 1, mapSize);
