@@ -61,9 +61,7 @@ public class Host
 
     // ---------- input ----------
 
-    static IEnumerable<GameObject> TopFirst() => Engine.roots.AsEnumerable().Reverse().Where(r => r.activeSelf).SelectMany(r => Engine.All().Where(g => Root(g) == r));
-
-    static GameObject Root(GameObject g) => g.transform.parent == null ? g : Root(g.transform.parent.gameObject);
+    static IEnumerable<GameObject> TopFirst() => Engine.roots.AsEnumerable().Reverse().SelectMany(r => Engine.All(r));
 
     public GameObject Find(string name) => TopFirst().FirstOrDefault(g => g.name == name);
 
@@ -166,7 +164,7 @@ public class Host
         s.AppendLine($"state {gm.gameState}, mode {gm.gameMode}; coins {SaveManager.Instance.coinCount}, level {SaveManager.Instance.playerLevel}, kills {SaveManager.Instance.killCount}, login {SaveManager.Instance.loginTime}");
         foreach (var page in Engine.roots.Where(r => r.activeSelf && r.transform is RectTransform))
         {
-            var items = Engine.All().Where(g => Root(g) == page && g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>()).Select(Describe).Where(d => d != null);
+            var items = Engine.All(page).SelectMany(g => g.GetComponents<Component>()).Select(Describe).Where(d => d != null);
             s.AppendLine($"[{page.name}] " + string.Join("  ", items));
         }
         if (pickCar.activeSelf)
