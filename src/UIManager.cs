@@ -240,6 +240,7 @@ public class UIManager : MonoBehaviour
         }
 
         pickCarObj.SetActive(false);
+        playerEventObj.SetActive(true);
 
         activeUIList = new List<GameObject>();
     }

@@ -46,10 +46,12 @@ public class PanelTests
         Assert.Equal(1, SaveManager.Instance.scenesIndex);
         Assert.Equal(GameManager.Instance.levelScenes[1].transform.Find("AiCars").childCount + 1, host.Cars.cars.Count);
 
+        host.Tap("pick");
         host.Tap("debug");
         host.Type("coins", "700");
         host.Tap("coinsok");
         Assert.Equal(700, SaveManager.Instance.coinCount);
+        Assert.True(host.steering.activeSelf);
         host.Tap("debug");
         host.Type("proxy", "localhost:8888");
         host.Tap("proxyok");

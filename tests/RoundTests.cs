@@ -91,6 +91,9 @@ public class RoundTests
         var show = host.Show();
         Assert.Contains($"[ResultUI] Rank: {host.Cars.cars.Count + 1}  Kills: 1  Killer: {killer.carInfoItem.Name}  Coins: 30", show);
         Assert.Equal(30, SaveManager.Instance.coinCount);
+        host.Tap("debug");
+        host.Type("coins", "30");
+        host.Tap("coinsok");
         host.Wait(2);
         Assert.True(host.Tap("continue"));
         var log = Logged(() => host.Wait(0.5f));
@@ -124,9 +127,16 @@ public class RoundTests
         host.Tap("continue");
         host.Wait(0.5f);
         Assert.Contains("[HUD] AlertText: You Reached New Ranking Level! Silver 5  <ok>", host.Show());
+        host.Tap("debug");
+        host.Type("map", "0");
+        host.Tap("mapok");
         host.Tap("play");
         host.Wait(4);
         Assert.Equal(0.2f, ((AICar)AI(host, 0)).aiFollowProbability);
+        host.Tap("debug");
+        host.Tap("victory");
+        host.Wait(1);
+        Assert.Equal(7, SaveManager.Instance.playerLevel);
     }
 
     [Fact]

@@ -26,6 +26,7 @@ public class StartTests
         float before = player.eulerAngles.y;
         host.Wait(0.5f);
         Assert.Equal(before + 30, player.eulerAngles.y, 0.5f);
+        Assert.Equal(24, cars.mapBox.transform.localScale.x);
     }
 
     [Fact]

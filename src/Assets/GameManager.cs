@@ -65,7 +65,7 @@ public class GameManager : MonoBehaviour
         yield return StartCoroutine(RoundEnding());
         yield return StartCoroutine(RoundResult());
         showInterstitial();
-        StartCoroutine(GameLoop());
+        StartCoroutine("GameLoop");
     }
     [HideInInspector]
     public int leftTime;
@@ -170,6 +170,7 @@ public class GameManager : MonoBehaviour
     {
 
         victoryCm.SetActive(false);
+        SaveManager.Instance.SaveCoinCount(SaveManager.Instance.coinCount + CarLevelItem.GetCarLevel(SaveManager.Instance.playerLevel).LevelScore());
         UpdateGameState(GameState.GameStateResult);
 
         while (!UIManager.Instance.hasContinue)

@@ -39,7 +39,7 @@ public class CarsController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (GameManager.Instance.gameState != GameState.GameStateReadying && GameManager.Instance.gameState != GameState.GameStateBegin && (!GameManager.Instance.timeUp))
+        if (GameManager.Instance.gameState != GameState.GameStateReadying && GameManager.Instance.gameState != GameState.GameStateBegin && GameManager.Instance.gameState != GameState.GameStateWaiting && (!GameManager.Instance.timeUp))
         {
             Vector3 mapScale = mapBox.transform.localScale;
 

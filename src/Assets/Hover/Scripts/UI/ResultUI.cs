@@ -46,7 +46,6 @@ public class ResultUI : MonoBehaviour
         killerText.GetComponent<Text>().text = GameManager.Instance.GetKillerName();
 
         iconNum = CarLevelItem.GetCarLevel(SaveManager.Instance.playerLevel).LevelScore();
-        SaveManager.Instance.SaveCoinCount(SaveManager.Instance.coinCount + iconNum);
         iconObj.GetComponent<Text>().text = iconNum + "";
 
         if (rank != 1)

@@ -48,7 +48,6 @@ public class ArenaResult : MonoBehaviour
         killerObj.GetComponent<Text>().text = GameManager.Instance.GetKillerName();
 
         iconNum = CarLevelItem.GetCarLevel(SaveManager.Instance.playerLevel).LevelScore();
-        SaveManager.Instance.SaveCoinCount(SaveManager.Instance.coinCount + iconNum);
         iconObj.GetComponent<Text>().text = iconNum + "";
         pannelObj.SetActive(false);
         if (GameManager.Instance.Victory())
