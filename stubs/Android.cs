@@ -1,12 +1,14 @@
 // Stand-in for the phone's Android side behind UnityEngine.AndroidJavaObject: the game's activity
 // (bumperbattle.io.game.MainActivity). Each call is printed with its arguments; getCountryZipCode answers the
-// country code that the host sets (default 1), test a plain string, showSystemParameter this machine's OS.
+// country code that the host sets (default 1), test a plain string, showSystemParameter this machine's OS; Dispose
+// prints the release of the Java object.
+using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         public static string countryCode = "1";
         readonly string className;
@@ -26,5 +28,7 @@ namespace UnityEngine
                 : methodName == "showSystemParameter" ? RuntimeInformation.OSDescription : null;
             return (T)(object)answer;
         }
+
+        public void Dispose() => Debug.Log($"[android] {className} released");
     }
 }

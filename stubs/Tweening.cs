@@ -1,5 +1,5 @@
 // Stand-in for the DOTween library (DG.Tweening): tweens of a transform's position, rotation and scale and of a
-// float, with delay, ease, OnComplete, sequences and DOKill, advanced once a frame by Engine.Step on game time.
+// float, with delay, ease, OnComplete, sequences, Kill and DOKill, advanced once a frame by Engine.Step on game time.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,8 +73,14 @@ namespace DG.Tweening
     {
         readonly List<Tween> items = new List<Tween>();
 
+        // like DOTween, a sequence that has started takes no more tweens: the tween is refused and plays on its own
         public Sequence Append(Tween t)
         {
+            if (started)
+            {
+                Debug.LogError("[DOTween] this sequence has started and takes no more tweens");
+                return this;
+            }
             DOTween.tweens.Remove(t);
             items.Add(t);
             finished = false;
@@ -83,6 +89,7 @@ namespace DG.Tweening
 
         internal override float Advance(float dt)
         {
+            started = true;
             foreach (var item in items.Where(i => !i.finished && !i.killed))
             {
                 dt = item.Advance(dt);
@@ -133,15 +140,7 @@ namespace DG.Tweening
         internal static int Kill(object target, bool complete)
         {
             var hit = tweens.Where(t => t.target == target).ToList();
-            foreach (var t in hit)
-            {
-                if (complete && !t.finished)
-                {
-                    t.Advance(float.MaxValue / 2);
-                }
-                t.killed = true;
-                tweens.Remove(t);
-            }
+            hit.ForEach(t => t.Kill(complete));
             return hit.Count;
         }
     }
@@ -180,5 +179,18 @@ namespace DG.Tweening
         }
 
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+    }
+
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (complete && !t.finished)
+            {
+                t.Advance(float.MaxValue / 2);
+            }
+            t.killed = true;
+            DOTween.tweens.Remove(t);
+        }
     }
 }

@@ -63,6 +63,7 @@ public class ArenaTests
         Assert.Matches(@"\[ArenaResult\] flag \d+  Rank: 1  Name: ", show);
         Assert.Contains("*  Killed: 0*", show);
         Assert.Contains("Coins: 30  <continue>  <video>", show);
+        Assert.Contains("[ArenaScoreUI]", show);
         host.Tap("continue");
         host.Wait(0.5f);
         Assert.Equal(GameState.GameStateWaiting, GameManager.Instance.gameState);

@@ -189,13 +189,13 @@ public class PlayerCar : Car
     protected override void AddScore(int targetKillNumber, Car targetCar)
     {
         base.AddScore(targetKillNumber, targetCar);
-        StopCoroutine(DelayHiddenTip());
+        StopCoroutine("DelayHiddenTip");
         killTipGameObject.GetComponent<TextMesh>().text = "+" + (GameManager.Instance.gameMode == GameMode.GameModeArena1 ? 1 : targetKillNumber);
         killTipGameObject.SetActive(true);
 
         carsController.killCarInfoList.Add(targetCar.carInfoItem);
 
-        StartCoroutine(DelayHiddenTip());
+        StartCoroutine("DelayHiddenTip");
 
     }
 

@@ -403,7 +403,7 @@ public class Car : MonoBehaviour
             float dis = Vector3.
             SqrMagnitude(car.transform.position - position);
 
-            if (dis < reviveSkillRange)
+            if (dis < reviveSkillRange * reviveSkillRange)
             {
                 car.GetComponent<Car>().BeReviveSkillHit(gameObject);
             } 

@@ -14,13 +14,13 @@ public class TestAndroidBridge : MonoBehaviour
     }
 
     public static void callAndroid(){
-        AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
+        using AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
     string str = jo.Call<string>("test");
     Debug.Log("callAndroid:::" + str);
     }
 
     public static int getCountryZipCode(){
-        AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
+        using AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
     string str = jo.Call<string>("getCountryZipCode");
     
     int resut = int.Parse(str);
@@ -28,17 +28,17 @@ public class TestAndroidBridge : MonoBehaviour
     }
 
     public static void androidNotification(int time, string title,string content, bool repeat){
-        AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
+        using AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
         jo.Call("setReminder",repeat,time,title,content);
     }
 
     public static void AndroidVirbration(int milliseconds){
-        AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
+        using AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
         jo.Call("Vibrate",milliseconds);
     }
 
     public static string AndroidData(){
-        AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
+        using AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
         return jo.Call<string>("showSystemParameter");
     }
 }

@@ -296,11 +296,12 @@ public class PickCarUI : MonoBehaviour,IPointerDownHandler,IBeginDragHandler,IDr
                 cars.Add(item.id + "");
                 SaveManager.Instance.SavePlayerUnlockCar(string.Join(",", cars.ToArray()));
 
-                if (mScoreSequence == null)
+                if (mScoreSequence != null)
                 {
-                    mScoreSequence = DOTween.Sequence();
-                    mScoreSequence.SetAutoKill(false);
+                    mScoreSequence.Kill();
                 }
+                mScoreSequence = DOTween.Sequence();
+                mScoreSequence.SetAutoKill(false);
 
 
                 mScoreSequence.Append(DOTween.To(value =>
