@@ -40,7 +40,7 @@ public class AICar : Car
             aiFollowProbability = cItem.aiprobability;
         }
         nextAiFollowTime = Random.Range(aiFollowMin, aiFollowMax);
-        transform.rotation = Quaternion.Euler(0, (float)Random.Range(0, 360), 0);//设置出生朝向
+        transform.rotation = Quaternion.Euler(0, Random.Range(0, 360), 0);//设置出生朝向
         SpriteRenderer spriteRenderer = conutryGameObject.GetComponent<SpriteRenderer>();
         Sprite sp = null;
         if (Random.Range(0,10) >= 5){

@@ -5,8 +5,8 @@ public class Util
     public static Vector3 GetForceByAngles(float angles = 0, float force = 0)
     {
         float arc = angles * Mathf.Deg2Rad;
-        float x = (float)(force * Mathf.Sin(arc));
-        float z = (float)(force * Mathf.Cos(arc));
+        float x = force * Mathf.Sin(arc);
+        float z = force * Mathf.Cos(arc);
         return new Vector3(x, 0, z);
     }
 

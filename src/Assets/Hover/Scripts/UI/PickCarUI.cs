@@ -311,7 +311,7 @@ public class PickCarUI : MonoBehaviour,IPointerDownHandler,IBeginDragHandler,IDr
 
                     UpdateCoin((int)j);
 
-                }, (float)(coin + item.condition), (float)coin, 0.6f));
+                }, coin + item.condition, coin, 0.6f));
 
                 UseCar(item.id);
                 UpdateState2Useed();
