@@ -16,6 +16,6 @@ public class TestIOSBridge : MonoBehaviour
     }
 
     public static bool ISIphoneX(){
-        return IOSLibraryBridge.getHeight() > 20 ? true : false;
+        return IOSLibraryBridge.getHeight() > 20;
     }
 }

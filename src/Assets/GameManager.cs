@@ -43,7 +43,6 @@ public class GameManager : MonoBehaviour
 
     public static GameManager Instance { get; private set; }
 
-    [HideInInspector]
     void Awake()
     {
         Instance = this;
@@ -112,15 +111,10 @@ public class GameManager : MonoBehaviour
     IEnumerator RoundPlaying()
     {
         UpdateGameState(GameState.GameStatePlaying);
-        DateTime gameBeginTime = DateTime.Now;
         while (!carsController.GameOver())
         {
             yield return null;
         }
-        DateTime gameEndTime = DateTime.Now;
-        TimeSpan ts1 = new TimeSpan(gameEndTime.Ticks);
-        TimeSpan ts2 = new TimeSpan(gameBeginTime.Ticks);
-        TimeSpan ts = ts1.Subtract(ts2).Duration();
     }
 
     IEnumerator RoundEnding()
@@ -145,13 +139,12 @@ public class GameManager : MonoBehaviour
 
         if (carsController.Victory())
         {
-            int playerLevel = SaveManager.Instance.playerLevel;
             int newLevel = SaveManager.Instance.playerLevel + 1;
             var carLevel = CarLevelItem.GetCarLevel(newLevel);
             if (carLevel != null)
             {
                 ladderUP = true;
-                levelUP = carLevel.upgrade == 1 ? true : false;
+                levelUP = carLevel.upgrade == 1;
                 SaveManager.Instance.SavePlayerLevel(newLevel);
             }
 

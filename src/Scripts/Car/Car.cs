@@ -400,8 +400,7 @@ public class Car : MonoBehaviour
 
             Vector3 position = transform.position;
 
-            float dis = Vector3.
-            SqrMagnitude(car.transform.position - position);
+            float dis = Vector3.SqrMagnitude(car.transform.position - position);
 
             if (dis < reviveSkillRange * reviveSkillRange)
             {

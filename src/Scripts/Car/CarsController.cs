@@ -130,10 +130,7 @@ public class CarsController : MonoBehaviour
 
         System.DateTime lastTime = collisionEFTime[collisionPoint];
 
-        System.TimeSpan ts1 = new System.TimeSpan(nowTime.Ticks);
-        System.TimeSpan ts2 = new System.TimeSpan(lastTime.Ticks);
-
-        System.TimeSpan ts = ts1.Subtract(ts2).Duration();
+        System.TimeSpan ts = (nowTime - lastTime).Duration();
         if (ts.TotalMilliseconds > 500)
         {
             collisionEFTime[collisionPoint] = nowTime;

@@ -23,8 +23,7 @@ public class TestAndroidBridge : MonoBehaviour
         using AndroidJavaObject jo = new AndroidJavaObject("bumperbattle.io.game.MainActivity");
     string str = jo.Call<string>("getCountryZipCode");
     
-    int resut = int.Parse(str);
-    return resut;
+    return int.Parse(str);
     }
 
     public static void androidNotification(int time, string title,string content, bool repeat){

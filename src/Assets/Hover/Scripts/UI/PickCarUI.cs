@@ -307,9 +307,7 @@ public class PickCarUI : MonoBehaviour,IPointerDownHandler,IBeginDragHandler,IDr
                 mScoreSequence.Append(DOTween.To(value =>
                 {
 
-                    float j = Mathf.Floor(value);
-
-                    UpdateCoin((int)j);
+                    UpdateCoin((int)Mathf.Floor(value));
 
                 }, coin + item.condition, coin, 0.6f));
 

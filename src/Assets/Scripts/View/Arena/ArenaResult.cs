@@ -43,7 +43,6 @@ public class ArenaResult : MonoBehaviour
             var reportObj = Instantiate(reportPrefab, scrollContent.transform);
             reportObj.SetActive(false);
             reportObj.name = "Item" + i;
-            var isPlayer = reportInfo[i].isPlayer;
         }
         killerObj.GetComponent<Text>().text = GameManager.Instance.GetKillerName();
 
@@ -124,8 +123,6 @@ public class ArenaResult : MonoBehaviour
         }
         else
         {
-            var killTime1 = carInfo1.lastUpdateKillTime;
-            var killTime2 = carInfo2.lastUpdateKillTime;
             return carInfo1.lastUpdateKillTime.CompareTo(carInfo2.lastUpdateKillTime);
 
         }

@@ -63,8 +63,6 @@ public class ArenaScoreUI : MonoBehaviour
         }
         else
         {
-            var killTime1 = carInfo1.lastUpdateKillTime;
-            var killTime2 = carInfo2.lastUpdateKillTime;
             return carInfo1.lastUpdateKillTime.CompareTo(carInfo2.lastUpdateKillTime);
         }
     }
