@@ -319,9 +319,9 @@ public class PlayerCar : Car
         var duration = 1.5f;
 
         float height = Mathf.Tan((90 - angleX) * Mathf.Deg2Rad) * fixedY;
-        Vector3 targetPosition2 = new Vector3(0, fixedY, -height - cameraOffset);
+        Vector3 targetPosition = new Vector3(0, fixedY, -height - cameraOffset);
         ca.transform.DORotate(new Vector3(angleX, 0, 0), duration).SetEase(Ease.OutCirc);
-        ca.transform.DOMove(targetPosition2, duration).SetEase(Ease.OutCirc);
+        ca.transform.DOMove(targetPosition, duration).SetEase(Ease.OutCirc);
     }
 
 

@@ -171,8 +171,8 @@ public class Car : MonoBehaviour
             }
         } else {
             
-            float ff = 60 * Time.deltaTime;
-            transform.Rotate(ff, ff, ff);
+            float angle = 60 * Time.deltaTime;
+            transform.Rotate(angle, angle, angle);
         }
 
         if (GameManager.Instance.gameState == GameState.GameStatePlaying)
@@ -246,10 +246,10 @@ public class Car : MonoBehaviour
                     rb.AddForce(tAngleForce, ForceMode.Impulse);
                 } else {
                     Transform other = collision.gameObject.transform;
-                    float dd = Util.GetMinAngleByAngles(transform.rotation.eulerAngles.y, other.rotation.eulerAngles.y);
+                    float angle = Util.GetMinAngleByAngles(transform.rotation.eulerAngles.y, other.rotation.eulerAngles.y);
                     
-                    float mD = 20;
-                    if (dd < mD || dd > (180 - mD)) 
+                    float parallelAngle = 20;
+                    if (angle < parallelAngle || angle > (180 - parallelAngle)) 
                     {
                        targetAngles = Quaternion.LookRotation(new Vector3(transform.position.x - other.position.x, 0, transform.position.z - other.position.z)).eulerAngles.y;
                     }
@@ -353,16 +353,16 @@ public class Car : MonoBehaviour
         {
             carCollider.transform.Find("Body").GetComponent<CapsuleCollider>().isTrigger = false;
 
-            NavMeshHit ss;
-            if (needTestPosition && !NavMesh.SamplePosition(revivePosition, out ss, 0.5f, NavMesh.AllAreas))
+            NavMeshHit hit;
+            if (needTestPosition && !NavMesh.SamplePosition(revivePosition, out hit, 0.5f, NavMesh.AllAreas))
             {
                 CarWillExit();
             } else {
                 if (!carsController.GameOver()) {
                     
-                    GameObject pss = GameObject.Instantiate(revivePrefab, transform);
-                    pss.transform.localPosition = Vector3.zero;
-                    GameObject.Destroy(pss, 0.5f);
+                    GameObject reviveEffect = GameObject.Instantiate(revivePrefab, transform);
+                    reviveEffect.transform.localPosition = Vector3.zero;
+                    GameObject.Destroy(reviveEffect, 0.5f);
                 }
 
                 ReviveSkill();
@@ -533,16 +533,16 @@ public class Car : MonoBehaviour
 
         if (lastCollisionCar != null)
         {
-            Car cc = lastCollisionCar.GetComponent<Car>();
+            Car killer = lastCollisionCar.GetComponent<Car>();
 
-            killerCarInfoItem = cc.carInfoItem;
+            killerCarInfoItem = killer.carInfoItem;
 
-            if (!cc.GetWillDie()) {
+            if (!killer.GetWillDie()) {
                 int totalAdd = scoreNumber + 1;
-                cc.scoreNumber += totalAdd;
-                cc.carInfoItem.killed += 1;
-                cc.carInfoItem.lastUpdateKillTime = Time.time;
-                cc.AddScore(totalAdd, this);
+                killer.scoreNumber += totalAdd;
+                killer.carInfoItem.killed += 1;
+                killer.carInfoItem.lastUpdateKillTime = Time.time;
+                killer.AddScore(totalAdd, this);
             }
         }
 

@@ -83,8 +83,8 @@ public class CarsController : MonoBehaviour
 
         while (otherCar == thisGameObject)
         {
-            int ff = Random.Range(0, liveCar.Count);
-            otherCar = liveCar[ff];
+            int index = Random.Range(0, liveCar.Count);
+            otherCar = liveCar[index];
         }
 
         return otherCar;
@@ -199,8 +199,8 @@ public class CarsController : MonoBehaviour
 
             if (car != playerCar)
             {
-                int sd = Random.Range(0, 20);
-                StartCoroutine(ExecuteAfterTime(car, sd / 10f));
+                int delayTenths = Random.Range(0, 20);
+                StartCoroutine(ExecuteAfterTime(car, delayTenths / 10f));
             }
 
             carInfoList.Add(c.carInfoItem);

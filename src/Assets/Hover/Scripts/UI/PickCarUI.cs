@@ -382,9 +382,9 @@ public class PickCarUI : MonoBehaviour,IPointerDownHandler,IBeginDragHandler,IDr
         {
             return Vector3.zero;
         }
-        Vector3 vector3 = new Vector3();
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, eventData.position, eventData.pressEventCamera, out vector3);
-        return vector3;
+        Vector3 worldPoint = new Vector3();
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, eventData.position, eventData.pressEventCamera, out worldPoint);
+        return worldPoint;
     }
 
     private void UseCar(int carID)

@@ -70,10 +70,10 @@ public class ArenaResult : MonoBehaviour
         var reportInfo = new List<CarInfoItem>(GameManager.Instance.GetReportInfo());
         reportInfo.Sort(CompareByKilled);
 
-        var srg = scrollContent.GetComponent<GridLayoutGroup>();
-        var srt = scrollContent.GetComponent<RectTransform>();
-        srt.sizeDelta = new Vector2(0, reportInfo.Count * srg.cellSize.y);
-        srg.constraintCount = reportInfo.Count;
+        var grid = scrollContent.GetComponent<GridLayoutGroup>();
+        var rectTransform = scrollContent.GetComponent<RectTransform>();
+        rectTransform.sizeDelta = new Vector2(0, reportInfo.Count * grid.cellSize.y);
+        grid.constraintCount = reportInfo.Count;
         var itemCount = scrollContent.transform.childCount;
         for (int i = 0; i < itemCount; i++)
         {
@@ -89,7 +89,7 @@ public class ArenaResult : MonoBehaviour
                 var nameText = item.Find("Name").GetComponent<Text>();
                 var rankText = item.Find("Rank").GetComponent<Text>();
                 var killedText = item.Find("Killed").GetComponent<Text>();
-                var isPlayer = item.Find("Bg");
+                var bg = item.Find("Bg");
                 nameText.text = info.Name;
                 rankText.text = (i + 1) + "";
                 killedText.text = info.killed + "";
@@ -98,14 +98,14 @@ public class ArenaResult : MonoBehaviour
                     nameText.color = new Color(255f / 255f, 230f / 255f, 04f / 255f);
                     rankText.color = nameText.color;
                     killedText.color = nameText.color;
-                    isPlayer.gameObject.SetActive(true);
+                    bg.gameObject.SetActive(true);
                 }
                 else
                 {
                     nameText.color = Color.white;
                     rankText.color = nameText.color;
                     killedText.color = nameText.color;
-                    isPlayer.gameObject.SetActive(false);
+                    bg.gameObject.SetActive(false);
                 }
             }
             else
