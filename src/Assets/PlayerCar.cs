@@ -92,7 +92,7 @@ public class PlayerCar : Car
                 point = new Vector3(point.x - touchOffset.x, point.y - touchOffset.y, point.z);
 
 
-                float height = Mathf.Tan((90 - ca.transform.localEulerAngles.x) * Mathf.PI / 180) * cameraDistance;
+                float height = Mathf.Tan((90 - ca.transform.localEulerAngles.x) * Mathf.Deg2Rad) * cameraDistance;
                 Vector3 unprojectPoint = ca.ScreenToWorldPoint(point) - new Vector3(0, 0, height);
                 if (!lastPoint.Equals(Vector3.positiveInfinity))
                 {
@@ -104,7 +104,7 @@ public class PlayerCar : Car
                     if (Mathf.Abs(ca.transform.position.x + Xoffset) < maxReviveRange.x && Mathf.Abs(ca.transform.position.z + Zoffset) < maxReviveRange.y)
                     {
                         float xscale = 0.8f;
-                        float zscale = 0.8f + Mathf.Sin((90 - cameraRotateX) * Mathf.PI / 180) * 3;
+                        float zscale = 0.8f + Mathf.Sin((90 - cameraRotateX) * Mathf.Deg2Rad) * 3;
 
                         ca.transform.Translate(Xoffset * xscale, Zoffset * zscale, 0);
                         ca.transform.position = new Vector3(ca.transform.position.x, cameraDistance, ca.transform.position.z);
@@ -251,7 +251,7 @@ public class PlayerCar : Car
             return;
         }
 
-        float targetRotateOffsetY = Mathf.Atan(d.x / d.y) * 180 / Mathf.PI;
+        float targetRotateOffsetY = Mathf.Atan(d.x / d.y) * Mathf.Rad2Deg;
         if (d.y < 0)
         {
             targetRotateOffsetY += 180;
@@ -283,7 +283,7 @@ public class PlayerCar : Car
         float fixedY = cameraDistance;
         var targetPosition = new Vector3(revivePosition.x, fixedY, revivePosition.z);
 
-        float height = Mathf.Tan((90 - angleX) * Mathf.PI / 180) * fixedY;
+        float height = Mathf.Tan((90 - angleX) * Mathf.Deg2Rad) * fixedY;
 
         ca.transform.rotation = Quaternion.Euler(angleX, 0, 0);
         ca.transform.position = targetPosition - new Vector3(0, 0, height);

@@ -267,7 +267,7 @@ public class Car : MonoBehaviour
     {
         Vector3 position = t.position;
 
-        float v = Mathf.Atan((collisionPoint.x - position.x) / (collisionPoint.z - position.z)) * 180 / Mathf.PI;
+        float v = Mathf.Atan((collisionPoint.x - position.x) / (collisionPoint.z - position.z)) * Mathf.Rad2Deg;
         Quaternion from = Quaternion.LookRotation(new Vector3(collisionPoint.x - position.x, 0, collisionPoint.z - position.z));
 
         float fDisAngle = Mathf.Abs(from.eulerAngles.y - t.rotation.eulerAngles.y);
